@@ -1,0 +1,43 @@
+using System.IO;
+using CotcSdk;
+using UnityEngine;
+
+/// <summary>
+/// Persists across scenes to carry the signed-in Gamer; IsTrue reports whether one is set.
+/// </summary>
+public class GamerInstance : MonoBehaviour
+{
+    public Gamer Gamer;
+    public Font font;
+
+    public bool IsTrue()
+    {
+        if (Gamer != null)
+        {
+            return true;
+        }
+
+        return false;
+    }
+
+    void Start()
+    {
+        // The duplicate is destroyed, but the lines below still run on it this frame.
+        if (FindObjectsOfType<GamerInstance>().Length > 1)
+        {
+            Destroy(gameObject);
+        }
+
+        DontDestroyOnLoad(gameObject);
+        Gamer = null;
+    }
+
+    void Update()
+    {
+        if (Input.GetKey(KeyCode.S))
+        {
+            // The file count in that folder is passed as the screenshot number.
+            Capture.TakeScreenShot(new DirectoryInfo("/Users/devuser/U3D/Combo/Assets/ScreenShots").GetFiles().Length);
+        }
+    }
+}
