@@ -22,7 +22,7 @@ public class Shop : MonoBehaviour
     public GameObject[] ChangeBlanks;
     public Image[] ChangePreviews;
     public Text[] ChangeNames;
-    public Button[] ChangeButtons;
+    public UnityEngine.UI.Button[] ChangeButtons;
 
     public int AllSkinCounts;
 
@@ -136,7 +136,7 @@ public class Shop : MonoBehaviour
             if(Toggles[i].isOn)
             {
                 Confirm.SetActive(true);
-                Button OKBtn = Confirm.GetComponentsInChildren<Button>()[0];
+                UnityEngine.UI.Button OKBtn = Confirm.GetComponentsInChildren<UnityEngine.UI.Button>()[0];
                 string SkinName = SkinNames[i];
                 int Price = Prices[i];
                 bool IsMoney = IsMoneys[i];

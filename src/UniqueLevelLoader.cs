@@ -20,7 +20,7 @@ public class UniqueLevelLoader : MonoBehaviour
         {
             GameObject Level = Instantiate(LevelPre, Parent);
             Level.GetComponentsInChildren<Text>()[0].text = Creator.GetLocalLevels()[i];
-            Level.GetComponent<Button>().onClick.AddListener(()=> 
+            Level.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(()=> 
             {
                 // The name is read from the label at click time and handed to scene 6 through
                 // PlayerPrefs "LevelName".
@@ -29,7 +29,7 @@ public class UniqueLevelLoader : MonoBehaviour
             });
             // GetComponentsInChildren includes the entry's own Button at index 0, so index 1 is
             // the delete button.
-            Level.GetComponentsInChildren<Button>()[1].onClick.AddListener(()=> 
+            Level.GetComponentsInChildren<UnityEngine.UI.Button>()[1].onClick.AddListener(()=> 
             {
                 try
                 {
