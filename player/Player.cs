@@ -16,6 +16,7 @@ public static class Player
     public static void Main()
     {
         Start();
+        Do("show");
         string line;
         while ((line = Console.ReadLine()) != null && Do(line))
         {
@@ -130,7 +131,7 @@ public static class Player
         if (g.GetComponent<Slider>() is { } slider) parts.Add("= " + slider.value.ToString(CultureInfo.InvariantCulture));
         if (g.GetComponent<Image>()?.sprite is { } sprite) parts.Add("<" + sprite.name + ">");
         if (g.GetComponent<UIButton>()) parts.Add("(button)");
-        Console.WriteLine(string.Join(" ", parts));
+        if (parts.Count > 1) Console.WriteLine(string.Join(" ", parts));
         var counts = new Dictionary<string, int>();
         var children = Children(g).ToList();
         foreach (var child in children)
