@@ -326,10 +326,9 @@ public class Generator : MonoBehaviour
             // Rewards only the first clear of the highest unlocked level; replays pay nothing.
             if (PlayerPrefs.GetInt("闯关进度", 1) == Level)
             {
-                PlayerPrefs.SetInt("闯关进度", PlayerPrefs.GetInt("闯关进度", 1) + 1);
-                // The check uses the raised value, so a crystal comes when the new progress is a
+                // The check adds the coming raise, so a crystal comes when the new progress is a
                 // multiple of five.
-                if (PlayerPrefs.GetInt("闯关进度",1)%5 == 0 )
+                if ((PlayerPrefs.GetInt("闯关进度",1)+1)%5 == 0 )
                 {
                     CloudServer.SetBalance(1,"IQCrystal");
                     StartCoroutine(NoticeText("获得5金币以及1智商晶", 0.5f));
@@ -339,7 +338,8 @@ public class Generator : MonoBehaviour
                     StartCoroutine(NoticeText("获得5金币", 0.5f));
                 }
                 CloudServer.SetBalance(5,"Money");
-                CloudServer.SetBalance(PlayerPrefs.GetInt("闯关进度",1),"闯关进度");
+                // A delta of one: the cloud and, once the post succeeds, the local progress become Level + 1.
+                CloudServer.SetBalance(1,"闯关进度");
                 Resources.UnloadUnusedAssets();
             }
             else
