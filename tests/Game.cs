@@ -35,6 +35,16 @@ public abstract class Game : IDisposable
     protected static string Sprite(string path) => Player.Find(path).GetComponent<Image>().sprite?.name;
     protected static int Pref(string key) => PlayerPrefs.GetInt(key, -1);
     protected bool Saw(string text) => Out.ToString().Contains(text);
+    int said;
+
+    /// <summary>What was printed since the last call.</summary>
+    protected string Said()
+    {
+        var all = Out.ToString();
+        var fresh = all[said..];
+        said = all.Length;
+        return fresh;
+    }
 
     /// <summary>Loads a scene as the game's own loads do, after saving what it reads.</summary>
     protected static void Load(int scene, params (string key, int value)[] prefs)
