@@ -198,7 +198,8 @@ public class Jobs : Game
     public void HoldingSTakesANumberedScreenshot()
     {
         const string folder = "/Users/devuser/U3D/Combo/Assets/ScreenShots";
-        bool made = !Directory.Exists(folder);
+        string made = null;
+        for (var d = folder; d != null && !Directory.Exists(d); d = Path.GetDirectoryName(d)) made = d;
         Directory.CreateDirectory(folder);
         try
         {
@@ -208,7 +209,7 @@ public class Jobs : Game
         }
         finally
         {
-            if (made) Directory.Delete("/Users", true);
+            if (made != null) Directory.Delete(made, true);
         }
     }
 
