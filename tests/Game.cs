@@ -23,7 +23,11 @@ public abstract class Game : IDisposable
         Player.Start();
     }
 
-    public void Dispose() => Console.SetOut(console);
+    public void Dispose()
+    {
+        Console.SetOut(console);
+        Directory.Delete(Dir, true);
+    }
 
     protected static void Do(params string[] commands)
     {
