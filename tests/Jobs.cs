@@ -71,8 +71,7 @@ public class Jobs : Game
         Assert.Equal((10, 2), (Pref("Money"), Pref("IQCrystal")));
         Assert.Equal(1, Pref("方阵排行榜排名"));
         Assert.Equal(4, Player.Find("Canvas/游戏/按钮").transform.childCount);
-        Do("slide Canvas/缩放 1.5");
-        Assert.Equal("1.5倍缩放", Text("Canvas/缩放倍数"));
+        Assert.Equal(400, Player.Find("Canvas/游戏/按钮").GetComponent<GridLayoutGroup>().cellSize.x);
     }
 
     [Fact]

@@ -18,12 +18,14 @@ public class Rules : Game
     }
 
     [Fact]
-    public void TilesFlipListNeighboursOrTheChallengeLinks()
+    public void TilesFlipListNeighboursOrTheZoomedChallengeLinks()
     {
         Do("click Canvas/菜单/闯关模式", "wait 0.1", "click Canvas/关卡选择/Viewport/1", "wait 0.1");
         Assert.Equal(new[] { 0, 1, 2 }, Flips("Canvas/游戏面板/按钮", 1));
         Assert.Equal(new[] { 1, 2 }, Flips("Canvas/游戏面板/按钮", 2));
         Load(2, ("方阵进度", 3));
+        Do("slide Canvas/缩放 1.5");
+        Assert.Equal("1.5倍缩放", Text("Canvas/缩放倍数"));
         Assert.Equal(new[] { 0, 3, 6 }, Flips("Canvas/游戏/按钮", 3));
         Do("click Canvas/切换");
         Assert.Contains("Notice: 切换到竖排按钮相连", Said());
