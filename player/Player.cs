@@ -49,12 +49,12 @@ public static class Player
         }
     }
 
-    /// <summary>Runs one command and at least one frame; false after quit.</summary>
+    /// <summary>Runs one command, then two frames (a scene loaded is started by then); false after quit.</summary>
     public static bool Do(string line)
     {
         var parts = line.Trim().Split(' ', 2);
         string command = parts[0], rest = parts.Length > 1 ? parts[1].Trim() : "";
-        int frames = 1;
+        int frames = 2;
         try
         {
             switch (command)
