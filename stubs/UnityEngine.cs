@@ -111,7 +111,6 @@ namespace UnityEngine
             {
                 c.gameObject.components.Remove(c);
             }
-            routines.RemoveAll(r => r.owner.destroyed);
         }
 
         static readonly Dictionary<(Type, string), MethodInfo> methods = new();
