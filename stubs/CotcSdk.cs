@@ -69,7 +69,7 @@ namespace CotcSdk
         LowToHigh
     }
 
-    /// <summary>The server's data, read from and written back to its file around each call.</summary>
+    /// <summary>The server's data, read from its file for each call and written back when the call changed it.</summary>
     class Server
     {
         public class Account
@@ -99,10 +99,13 @@ namespace CotcSdk
         public static TResult Use<TResult>(Func<Server, TResult> work)
         {
             var file = FilePath;
-            var server = File.Exists(file) ? JsonSerializer.Deserialize<Server>(File.ReadAllText(file), Options) : new Server();
+            var before = File.Exists(file) ? File.ReadAllText(file) : null;
+            var server = before != null ? JsonSerializer.Deserialize<Server>(before, Options) : new Server();
             var result = work(server);
+            var after = JsonSerializer.Serialize(server, Options);
+            if (after == before) return result;
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(file)));
-            File.WriteAllText(file, JsonSerializer.Serialize(server, Options));
+            File.WriteAllText(file, after);
             return result;
         }
 
