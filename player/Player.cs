@@ -72,7 +72,19 @@ public static class Player
                     break;
                 case "type":
                     var typed = rest.Split(' ', 2);
-                    Find(typed[0]).GetComponent<InputField>().text = typed.Length > 1 ? typed[1] : "";
+                    var field = Find(typed[0]).GetComponent<InputField>();
+                    field.ActivateInputField();
+                    field.text = "";
+                    foreach (char c in typed.Length > 1 ? typed[1] : "")
+                    {
+                        // A letter typed is its key held for a frame, as on a keyboard.
+                        bool letter = c is >= 'a' and <= 'z' or >= 'A' and <= 'Z';
+                        if (letter) Engine.Hold(Enum.Parse<KeyCode>(c.ToString(), true));
+                        field.text += c;
+                        Run(1);
+                        if (letter) Engine.Release(Enum.Parse<KeyCode>(c.ToString(), true));
+                    }
+                    field.DeactivateInputField();
                     break;
                 case "key":
                     var key = Enum.Parse<KeyCode>(rest, true);

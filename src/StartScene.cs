@@ -44,8 +44,9 @@ public class StartScene : MonoBehaviour
             // Looked up every frame until a CloudServer exists.
             CloudServer = FindObjectOfType<CloudServer>();
         }
-        // Holding D wipes all local saves on each frame it is held.
-        if (Input.GetKey(KeyCode.D))
+        // Holding D wipes all local saves on each frame it is held, unless it is typed into the
+        // new name field.
+        if (Input.GetKey(KeyCode.D) && !NewName.isFocused)
         {
             PlayerPrefs.DeleteAll();
         }

@@ -813,6 +813,10 @@ namespace UnityEngine.UI
         public Text textComponent;
         [SerializeField] string current = "";
 
+        public bool isFocused { get; private set; }
+        public void ActivateInputField() => isFocused = true;
+        public void DeactivateInputField() => isFocused = false;
+
         public string text
         {
             get => current;

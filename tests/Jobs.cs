@@ -189,6 +189,8 @@ public class Jobs : Game
     [Fact]
     public void HoldingDWipesTheSaves()
     {
+        Do("type Canvas/新名字 dd");
+        Assert.Equal(1, Pref("闯关进度"));
         Do("key D");
         Assert.Equal((-1, ""), (Pref("闯关进度"), Text("Canvas/名字")));
     }
