@@ -1,3 +1,5 @@
+using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -30,37 +32,42 @@ public class Button : MonoBehaviour
     /// <summary> 方向 </summary>
     public bool Vertical = true;
 
-    private void Start()
+    private IEnumerator Start()
     {
         // RequireComponent guarantees a UI Button on this object, so this lookup finds one.
         ButtonComponent = GetComponent<UnityEngine.UI.Button>();//这样只要添加该组件,Button组件会自动添加到组件列表上.
         if (isEndless)
         {
+            List<Button> Buttons = null;
             if (FindObjectOfType<Generator>() != null)
             {
                 Generator = FindObjectOfType<Generator>();
+                Buttons = Generator.Buttons;
             }
             else if (FindObjectOfType<UniqueGenerator>() != null)
             {
                 var Generator = FindObjectOfType<UniqueGenerator>();
+                Buttons = Generator.Buttons;
             }
             index = -1;
-            // The index is this tile's position in Generator.Buttons. Neighbours are found from it
-            // by ±1 or ±number.
-            for (int i = 0; i < Generator.Buttons.Capacity; i++)
+            // The index is this tile's position in the generator's Buttons. Neighbours are found
+            // from it by ±1 or ±number.
+            for (int i = 0; i < Buttons.Count; i++)
             {
-                if (Generator.Buttons[i] == this.GetComponent<Button>())
+                if (Buttons[i] == this.GetComponent<Button>())
                 {
                     index = i;
                     break;//这样一优化可以少遍历多次
                 }
             }
-            // Start cannot finish until this button is found, so the list must already contain it.
+            // Start cannot finish until this button is found: it looks again each frame until the
+            // generator has added it.
             while (index < 0)
             {
-                for (int i = 0; i < Generator.Buttons.Capacity; i++)
+                yield return null;
+                for (int i = 0; i < Buttons.Count; i++)
                 {
-                    if (Generator.Buttons[i] == this.GetComponent<Button>())
+                    if (Buttons[i] == this.GetComponent<Button>())
                     {
                         index = i;
                         break;

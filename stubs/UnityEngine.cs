@@ -58,7 +58,12 @@ namespace UnityEngine
             var behaviours = Live().SelectMany(g => g.components).OfType<MonoBehaviour>().ToList();
             bool Runs(MonoBehaviour b) => !b.destroyed && b.enabled && b.gameObject.activeInHierarchy;
             foreach (var b in behaviours)
-                if (Runs(b) && !b.started && b.born < frame) { b.started = true; Call(b, "Start"); }
+                if (Runs(b) && !b.started && b.born < frame)
+                {
+                    b.started = true;
+                    // A Start that yields runs on as a coroutine.
+                    if (Call(b, "Start") is IEnumerator start) Step(b, start);
+                }
             foreach (var name in new[] { "FixedUpdate", "Update" })
                 foreach (var b in behaviours)
                     if (Runs(b) && b.started) Call(b, name);
@@ -115,12 +120,14 @@ namespace UnityEngine
 
         static readonly Dictionary<(Type, string), MethodInfo> methods = new();
 
-        internal static void Call(object target, string name)
+        internal static object Call(object target, string name)
         {
             var key = (target.GetType(), name);
             if (!methods.TryGetValue(key, out var m))
                 methods[key] = m = target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes);
-            if (m != null) Guard(() => m.Invoke(target, null));
+            object result = null;
+            if (m != null) Guard(() => result = m.Invoke(target, null));
+            return result;
         }
 
         /// <summary>An exception from a script is logged and the frame goes on, as the engine does.</summary>
