@@ -143,11 +143,11 @@ public class CloudServer : MonoBehaviour
         {
             CotcException ex2 = (CotcException)ex;
             Debug.LogError("Could not get balance: " + ex2.ErrorCode + " (" + ex2.ErrorInformation + ")");
-            // A failed read also posts the default, so a transient error adds 1 to progress on top
-            // of any existing balance.
+            // A failed read says nothing of the balance, so only a delta of 0 is posted, for
+            // progress too: it creates a missing key and adds nothing to an existing balance.
             if (key == "闯关进度")
             {
-                SetBalance(1, key);
+                SetBalance(0, key);
             }
             else
             {

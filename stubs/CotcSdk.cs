@@ -69,7 +69,10 @@ namespace CotcSdk
         LowToHigh
     }
 
-    /// <summary>The server's data, read from its file for each call and written back when the call changed it.</summary>
+    /// <summary>
+    /// The server's data, read from its file for each call and written back when the call changed it;
+    /// a file that can't be parsed answers as an unreachable server.
+    /// </summary>
     class Server
     {
         public class Account
@@ -100,7 +103,9 @@ namespace CotcSdk
         {
             var file = FilePath;
             var before = File.Exists(file) ? File.ReadAllText(file) : null;
-            var server = before != null ? JsonSerializer.Deserialize<Server>(before, Options) : new Server();
+            Server server;
+            try { server = before != null ? JsonSerializer.Deserialize<Server>(before, Options) : new Server(); }
+            catch (JsonException) { throw new CotcException("NetworkError", 0, "{\"message\":\"The server could not be read\"}"); }
             var result = work(server);
             var after = JsonSerializer.Serialize(server, Options);
             if (after == before) return result;

@@ -177,5 +177,19 @@ public class Rules : Game
         File.WriteAllText(cloud, File.ReadAllText(cloud).Replace("\"Secret\":\"Password\"", "\"Secret\":\"Other\""));
         Player.Start();
         Assert.Contains("Notice: 登入失败，401", Said());
+        File.WriteAllText(cloud, File.ReadAllText(cloud).Replace("\"Secret\":\"Other\"", "\"Secret\":\"Password\""));
+        var saved = File.ReadAllText(cloud);
+        Engine.Reset();
+        Scenes.Register();
+        UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+        Player.Run(3);
+        File.WriteAllText(cloud, "{");
+        Player.Run(1);
+        File.WriteAllText(cloud, saved);
+        Player.Run(6);
+        Assert.Contains("Could not get balance: NetworkError", Said());
+        Assert.Equal(1, Pref("闯关进度"));
+        Player.Start();
+        Assert.Equal(1, Pref("闯关进度"));
     }
 }
