@@ -88,6 +88,11 @@ public class Shop : MonoBehaviour
             {
                 ChangeBlanks[i].gameObject.SetActive(false);
             }
+            else
+            {
+                // A skin bought since the list was last opened shows again.
+                ChangeBlanks[i].gameObject.SetActive(true);
+            }
         }
     }
 

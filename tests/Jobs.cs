@@ -122,8 +122,11 @@ public class Jobs : Game
     public void ThemeOfAnOwnedSkinIsApplied()
     {
         PlayerPrefs.SetString("Sets", "1 3");
+        PlayerPrefs.SetInt("Money", 100);
         Do("click Canvas/菜单/主题");
         Assert.False(Shown("Canvas/商店/主题2"));
+        Do("click Canvas/菜单/商店", "toggle Canvas/商店/皮肤2/选择", "click Canvas/商店/购买", "click Canvas/商店/确认/确定", "wait 0.1", "click Canvas/菜单/主题");
+        Assert.True(Shown("Canvas/商店/主题2"));
         Do("click Canvas/商店/主题3", "wait 0.1");
         Assert.Equal("主题/3/Background", Sprite("Canvas/Background"));
         Assert.Equal("主题/3/Logo", Sprite("Canvas/Logo"));
