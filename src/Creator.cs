@@ -79,7 +79,11 @@ public class Creator : MonoBehaviour
 
     public void DeleteBtn()
     {
-        // Throws on an empty list.
+        // With no buttons left there is nothing to delete.
+        if (Buttons.Count == 0)
+        {
+            return;
+        }
         Destroy(Buttons[Buttons.Count - 1].gameObject);
         Buttons.Remove(Buttons[Buttons.Count - 1]);
     }
@@ -159,8 +163,12 @@ public class Creator : MonoBehaviour
 
     public static string[] GetLocalLevels()
     {
-        // Throws if the LocalLevel folder does not exist yet, which is only created on first save.
+        // The LocalLevel folder is only created on first save; until then there are no levels.
         DirectoryInfo directoryInfo = new DirectoryInfo(Application.persistentDataPath + "//" + "LocalLevel");
+        if (!directoryInfo.Exists)
+        {
+            return new string[0];
+        }
         string[] array = new string[directoryInfo.GetFiles("*.txt").Length];
         FileInfo[] files = directoryInfo.GetFiles("*.txt");
         for (int i = 0; i < array.Length; i++)
@@ -175,6 +183,10 @@ public class Creator : MonoBehaviour
     public static int LevelCounts()
     {
         DirectoryInfo directoryInfo = new DirectoryInfo(Application.persistentDataPath + "//" + "LocalLevel");
+        if (!directoryInfo.Exists)
+        {
+            return 0;
+        }
         return directoryInfo.GetFiles("*.txt").Length;
     }
 

@@ -88,6 +88,9 @@ public class Jobs : Game
     [Fact]
     public void LocalLevelIsListedPlayedAndDeleted()
     {
+        Do("click Canvas/菜单/本地关卡", "wait 0.1");
+        Assert.DoesNotContain("DirectoryNotFound", Said());
+        Do("click Canvas/返回", "wait 0.1");
         var folder = Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "LocalLevel")).FullName;
         File.WriteAllText(Path.Combine(folder, "abc.txt"), "3 0 0 0");
         Do("click Canvas/菜单/本地关卡", "wait 0.1");
