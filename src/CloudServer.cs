@@ -16,11 +16,11 @@ public class CloudServer : MonoBehaviour
 
     private void Start()
     {
-        // Start runs on each copy, so a second instance destroys itself; the rest of Start still
-        // runs on it this frame.
+        // Start runs on each copy, so a second instance destroys itself and goes no further.
         if (FindObjectsOfType<CloudServer>().Length > 1)
         {
             Destroy(gameObject);
+            return;
         }
 
         cotc = FindObjectOfType<CotcGameObject>();

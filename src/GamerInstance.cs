@@ -22,10 +22,11 @@ public class GamerInstance : MonoBehaviour
 
     void Start()
     {
-        // The duplicate is destroyed, but the lines below still run on it this frame.
+        // The duplicate is destroyed and goes no further.
         if (FindObjectsOfType<GamerInstance>().Length > 1)
         {
             Destroy(gameObject);
+            return;
         }
 
         DontDestroyOnLoad(gameObject);
@@ -34,7 +35,7 @@ public class GamerInstance : MonoBehaviour
 
     void Update()
     {
-        if (Input.GetKey(KeyCode.S))
+        if (Input.GetKeyDown(KeyCode.S))
         {
             // The file count in that folder is passed as the screenshot number.
             Capture.TakeScreenShot(new DirectoryInfo("/Users/devuser/U3D/Combo/Assets/ScreenShots").GetFiles().Length);

@@ -23,7 +23,10 @@ public class Music : MonoBehaviour
             Destroy(gameObject);
         }
         DontDestroyOnLoad(MusicSource);
-        VolumeSlider.value = MusicSource.volume;
+        if (VolumeSlider != null)
+        {
+            VolumeSlider.value = MusicSource.volume;
+        }
 
         if (Application.loadedLevel == 0)
         {

@@ -22,12 +22,12 @@ namespace UnityEngine
         internal static List<Object> doomed = new();
         internal static List<(int frame, MonoBehaviour owner, IEnumerator it)> routines = new();
         internal static List<(int frame, Action act)> later = new();
-        internal static HashSet<KeyCode> held = new();
+        internal static HashSet<KeyCode> held = new(), down = new();
         internal static int frame, pending = -1;
 
         public static void Reset()
         {
-            all.Clear(); doomed.Clear(); routines.Clear(); later.Clear(); held.Clear();
+            all.Clear(); doomed.Clear(); routines.Clear(); later.Clear(); held.Clear(); down.Clear();
             SceneManager.scenes.Clear(); Resources.cache.Clear();
             frame = 0; pending = -1; Application.loadedLevel = 0;
         }
@@ -41,7 +41,10 @@ namespace UnityEngine
             if (path != null) Resources.cache["GameObject:" + path] = g;
         }
 
-        public static void Hold(KeyCode k) => held.Add(k);
+        public static void Hold(KeyCode k)
+        {
+            if (held.Add(k)) down.Add(k);
+        }
         public static void Release(KeyCode k) => held.Remove(k);
 
         /// <summary>Runs an action in a later frame, on the main thread.</summary>
@@ -79,6 +82,7 @@ namespace UnityEngine
             }
             foreach (var o in doomed.ToList()) Kill(o);
             doomed.Clear();
+            down.Clear();
             if (pending >= 0) Load();
         }
 
@@ -380,6 +384,7 @@ namespace UnityEngine
     public static class Input
     {
         public static bool GetKey(KeyCode key) => Engine.held.Contains(key);
+        public static bool GetKeyDown(KeyCode key) => Engine.down.Contains(key);
     }
 
     public static class Time
