@@ -35,8 +35,8 @@ public class Creator : MonoBehaviour
         if (AllButtonCount > 20)
         {
             // Rounds the count up to whole rows of 4 at 200 units each, e.g. 21 buttons give 24 /
-            // 4 * 200 = 1200; an exact multiple still adds a full extra row.
-            Content.sizeDelta = new Vector2(Content.sizeDelta.x, (AllButtonCount + (4 - AllButtonCount % 4)) / 4 * 200);
+            // 4 * 200 = 1200; an exact multiple adds no row.
+            Content.sizeDelta = new Vector2(Content.sizeDelta.x, (AllButtonCount + 3) / 4 * 200);
         }
 
         int num = 0;

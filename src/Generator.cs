@@ -83,8 +83,8 @@ public class Generator : MonoBehaviour
         if ((AllButtonCount > 20) && !isChallenge)
         {
             // Rounds the count up to whole rows of four, 200 units each, e.g. 22 buttons give 24 /
-            // 4 * 200 = 1200. An exact multiple still adds a full extra row (24 gives 28).
-            Parent.GetComponent<RectTransform>().sizeDelta = new Vector2(Parent.GetComponent<RectTransform>().sizeDelta.x, (AllButtonCount + (4 - AllButtonCount % 4)) / 4 * 200);
+            // 4 * 200 = 1200. An exact multiple adds no row (24 gives 1200 too).
+            Parent.GetComponent<RectTransform>().sizeDelta = new Vector2(Parent.GetComponent<RectTransform>().sizeDelta.x, (AllButtonCount + 3) / 4 * 200);
         }
         else if (isChallenge)
         {

@@ -52,9 +52,9 @@ public class UniqueGenerator : MonoBehaviour
         }
         if(Buttons.Count > 20)
         {
-            // Rows of 4 at 200 units each. 22 buttons give (22+2)/4 = 6 rows, or 1200; 24 give
-            // (24+4)/4 = 7 rows, or 1400.
-            Parent.GetComponent<RectTransform>().sizeDelta = new Vector2(Parent.GetComponent<RectTransform>().sizeDelta.x, (Buttons.Count + (4 - Buttons.Count % 4)) / 4 * 200);
+            // Rows of 4 at 200 units each. 22 buttons give (22+3)/4 = 6 rows, or 1200; 24 give
+            // (24+3)/4 = 6 rows too.
+            Parent.GetComponent<RectTransform>().sizeDelta = new Vector2(Parent.GetComponent<RectTransform>().sizeDelta.x, (Buttons.Count + 3) / 4 * 200);
         }
     }
 
