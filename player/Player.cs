@@ -23,14 +23,14 @@ public static class Player
         }
     }
 
-    /// <summary>Builds the game, loads scene 0 and runs the frames of the sign-in.</summary>
-    public static void Start()
+    /// <summary>Builds the game, loads scene 0 and runs the frames of the sign-in, or fewer.</summary>
+    public static void Start(int frames = 10)
     {
         Engine.Reset();
         shown.Clear();
         Scenes.Register();
         SceneManager.LoadScene(0);
-        Run(10);
+        Run(frames);
     }
 
     public static void Run(int frames)
@@ -78,11 +78,11 @@ public static class Player
                     foreach (char c in typed.Length > 1 ? typed[1] : "")
                     {
                         // A letter typed is its key held for a frame, as on a keyboard.
-                        bool letter = c is >= 'a' and <= 'z' or >= 'A' and <= 'Z';
-                        if (letter) Engine.Hold(Enum.Parse<KeyCode>(c.ToString(), true));
+                        KeyCode? letter = c is >= 'a' and <= 'z' or >= 'A' and <= 'Z' ? Enum.Parse<KeyCode>(c.ToString(), true) : null;
+                        if (letter is { } down) Engine.Hold(down);
                         field.text += c;
                         Run(1);
-                        if (letter) Engine.Release(Enum.Parse<KeyCode>(c.ToString(), true));
+                        if (letter is { } up) Engine.Release(up);
                     }
                     field.DeactivateInputField();
                     break;

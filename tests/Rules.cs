@@ -179,10 +179,7 @@ public class Rules : Game
         Assert.Contains("Notice: 登入失败，401", Said());
         File.WriteAllText(cloud, File.ReadAllText(cloud).Replace("\"Secret\":\"Other\"", "\"Secret\":\"Password\""));
         var saved = File.ReadAllText(cloud);
-        Engine.Reset();
-        Scenes.Register();
-        UnityEngine.SceneManagement.SceneManager.LoadScene(0);
-        Player.Run(3);
+        Player.Start(3);
         File.WriteAllText(cloud, "{");
         Player.Run(1);
         File.WriteAllText(cloud, saved);
