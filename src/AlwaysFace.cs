@@ -29,7 +29,7 @@ public class AlwaysFace : UnityEngine.MonoBehaviour
                 Quaternion _LookRotation = Quaternion.LookRotation(Target.transform.position - this.transform.position);//得到朝向角度
                 // The interpolation factor is Speed times the fixed step, so each step turns that
                 // fraction of the remaining angle: Speed 5 with a 0.02 s step turns 10%.
-                this.gameObject.transform.rotation = Quaternion.Lerp(this.gameObject.transform.rotation, _LookRotation, Speed * Time.deltaTime); ;//赋值角度
+                this.gameObject.transform.rotation = Quaternion.Lerp(this.gameObject.transform.rotation, _LookRotation, Speed * Time.deltaTime);//赋值角度
             }
     }
 

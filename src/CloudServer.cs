@@ -78,7 +78,7 @@ public class CloudServer : MonoBehaviour
     public void SetName(string Name)
     {
         Bundle bundle = Bundle.CreateObject();
-        bundle["displayName"] = new Bundle(Name);;
+        bundle["displayName"] = new Bundle(Name);
         Gamer.Profile.Set(bundle).Done(delegate(Done profileRes)
         {
             Debug.Log("Profile data set: " + profileRes);

@@ -69,7 +69,6 @@ public class Generator : MonoBehaviour
             }
             else
             {
-                int index = PlayerPrefs.GetInt("方阵进度", 1);
                 // Challenge time is six seconds per grid side, e.g. side 4 gives 24 seconds.
                 Timer = PlayerPrefs.GetInt("方阵进度", 1) * 6;
             }
@@ -268,7 +267,6 @@ public class Generator : MonoBehaviour
             }
             else
             {
-                int index = PlayerPrefs.GetInt("方阵进度", 1);
                 Timer = PlayerPrefs.GetInt("方阵进度", 1) * 6;
             }
         }

@@ -53,7 +53,6 @@ public class Shop : MonoBehaviour
     /// </summary>
     public void GenerateChangeSets()
     {
-        StartScene start = FindObjectOfType<StartScene>();
         for (int i = 0; i < AllSkinCounts; i++)
         {
             string[] Skins = PlayerPrefs.GetString("Sets", "1").Split(' ');
@@ -101,7 +100,6 @@ public class Shop : MonoBehaviour
     /// </summary>
     public void GenerateSets()
     {
-        StartScene start = FindObjectOfType<StartScene>();
         for (int i=0;i<AllSkinCounts;i++)
         {
             string[] Skins = PlayerPrefs.GetString("Sets", "1").Split(' ');

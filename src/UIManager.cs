@@ -9,8 +9,8 @@ public class UIManager : MonoBehaviour
     void Start()
     {
         int IU = PlayerPrefs.GetInt("主题", 1);
-        Background.sprite = Resources.Load<Sprite>("主题/"+IU+"/Background") as Sprite;
-        Logo.sprite = Resources.Load<Sprite>("主题/" + IU + "/Logo") as Sprite;
+        Background.sprite = Resources.Load<Sprite>("主题/"+IU+"/Background");
+        Logo.sprite = Resources.Load<Sprite>("主题/" + IU + "/Logo");
     }
 
     // Update is called once per frame
