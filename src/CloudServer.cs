@@ -28,7 +28,7 @@ public class CloudServer : MonoBehaviour
 
         // GamerInstance survives scene loads, so an existing Gamer is reused instead of signing in
         // again.
-        if (!Ins.IsTrue())
+        if (!Ins.IsSignedIn())
         {
             Login();
         }

@@ -39,16 +39,16 @@ public class Creator : MonoBehaviour
             Content.sizeDelta = new Vector2(Content.sizeDelta.x, (AllButtonCount + 3) / 4 * 200);
         }
 
-        int num = 0;
+        int PressCount = 0;
         for (int i = 0; i < AllButtonCount; i++)
         {
             if (Buttons[i].IsPressed)
             {
-                num++;
+                PressCount++;
             }
         }
 
-        ButtonsText.text = num + "/" + AllButtonCount;
+        ButtonsText.text = PressCount + "/" + AllButtonCount;
         TimeText.text = "剩余" + Math.Round(Timer, 1) + "秒";
         // Format is space-separated 1/0 per button; SaveText prefixes the timer, e.g. "3 1 0 1".
         List = "";
@@ -72,9 +72,9 @@ public class Creator : MonoBehaviour
 
     public void AddBtn()
     {
-        GameObject gameObject = Instantiate(Button, Parent);
-        gameObject.GetComponent<Button>().isEndless = false;
-        Buttons.Add(gameObject.GetComponent<Button>());
+        GameObject Go = Instantiate(Button, Parent);
+        Go.GetComponent<Button>().isEndless = false;
+        Buttons.Add(Go.GetComponent<Button>());
     }
 
     public void DeleteBtn()

@@ -3,14 +3,14 @@ using CotcSdk;
 using UnityEngine;
 
 /// <summary>
-/// Persists across scenes to carry the signed-in Gamer; IsTrue reports whether one is set.
+/// Persists across scenes to carry the signed-in Gamer; IsSignedIn reports whether one is set.
 /// </summary>
 public class GamerInstance : MonoBehaviour
 {
     public Gamer Gamer;
     public Font font;
 
-    public bool IsTrue()
+    public bool IsSignedIn()
     {
         if (Gamer != null)
         {

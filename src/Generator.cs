@@ -19,7 +19,7 @@ public class Generator : MonoBehaviour
         // while timer is above zero the endless clock does not run.
         if (SceneManager.sceneCountInBuildSettings != 0 && SceneManager.sceneCountInBuildSettings != 3)
         {
-            Heart = Instantiate(Resources.Load<GameObject>("Go"), GameObject.Find("Canvas").transform);
+            Countdown = Instantiate(Resources.Load<GameObject>("Go"), GameObject.Find("Canvas").transform);
             timer = 1;
         }
 
@@ -117,7 +117,7 @@ public class Generator : MonoBehaviour
     public GameObject FailLevel;//游戏失败菜单
     public GameObject[] ButtonObjects;
     public GameObject AdBtn;
-    private GameObject Heart;
+    private GameObject Countdown;
 
     public Text Title;//关卡标题
     public Text Progress;//点亮进度
@@ -153,7 +153,7 @@ public class Generator : MonoBehaviour
         {
             // Runs every frame once the countdown ends; destroying an already gone object has no
             // effect.
-            DestroyImmediate(Heart);
+            DestroyImmediate(Countdown);
         }
         if (CloudServer == null)
         {

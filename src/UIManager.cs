@@ -8,9 +8,9 @@ public class UIManager : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        int IU = PlayerPrefs.GetInt("主题", 1);
-        Background.sprite = Resources.Load<Sprite>("主题/"+IU+"/Background");
-        Logo.sprite = Resources.Load<Sprite>("主题/" + IU + "/Logo");
+        int Theme = PlayerPrefs.GetInt("主题", 1);
+        Background.sprite = Resources.Load<Sprite>("主题/"+Theme+"/Background");
+        Logo.sprite = Resources.Load<Sprite>("主题/" + Theme + "/Logo");
     }
 
     // Update is called once per frame

@@ -41,14 +41,14 @@ public class UniqueGenerator : MonoBehaviour
         Timer = float.Parse(Level[0]);
         for (int i=1;i<Level.Count;i++)
         {
-            GameObject a = Instantiate(ButtonPre,Parent);
-            a.GetComponent<Button>().isEndless = false;
-            a.GetComponent<Button>().index = i - 1;
+            GameObject Go = Instantiate(ButtonPre,Parent);
+            Go.GetComponent<Button>().isEndless = false;
+            Go.GetComponent<Button>().index = i - 1;
             if (Level[i].Contains("1"))
             {
-                a.GetComponent<Button>().IsPressed = true;
+                Go.GetComponent<Button>().IsPressed = true;
             }
-            Buttons.Add(a.GetComponent<Button>());
+            Buttons.Add(Go.GetComponent<Button>());
         }
         if(Buttons.Count > 20)
         {
