@@ -169,15 +169,15 @@ public class Creator : MonoBehaviour
         {
             return new string[0];
         }
-        string[] array = new string[directoryInfo.GetFiles("*.txt").Length];
+        string[] names = new string[directoryInfo.GetFiles("*.txt").Length];
         FileInfo[] files = directoryInfo.GetFiles("*.txt");
-        for (int i = 0; i < array.Length; i++)
+        for (int i = 0; i < names.Length; i++)
         {
             // Replace removes every ".txt" in the name, not only the extension.
-            array[i] = files[i].Name.Replace(".txt", "");
+            names[i] = files[i].Name.Replace(".txt", "");
         }
 
-        return array;
+        return names;
     }
 
     public static int LevelCounts()
