@@ -145,14 +145,7 @@ public class CloudServer : MonoBehaviour
             Debug.LogError("Could not get balance: " + ex2.ErrorCode + " (" + ex2.ErrorInformation + ")");
             // A failed read says nothing of the balance, so only a delta of 0 is posted, for
             // progress too: it creates a missing key and adds nothing to an existing balance.
-            if (key == "闯关进度")
-            {
-                SetBalance(0, key);
-            }
-            else
-            {
-                SetBalance(0, key);
-            }
+            SetBalance(0, key);
         });
     }
 
